@@ -136,7 +136,7 @@ namespace NinjaTrader.Indicator
         private int tickDecimals = 2;                       // number of price decimals
         private JTCircularList                          tradeList;
         private JTCTMainView                            mainView;
-        private JTTrade                                 currentTrade;			// current trade being displayed
+        private JTTrade                                 currentTrade = new JTTrade();			// current trade being displayed
         private OperatingSystem                          operatingSystem = Environment.OSVersion;
         private int integerDigits = 9;                       // digits in the integer part of the price
         private long bidIcebergStart;
