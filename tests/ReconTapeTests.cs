@@ -101,6 +101,31 @@ namespace Tests
             chart.Close();
         }
 
+        /// <summary>
+        /// Without HLSession the day's high and low come from the feed: the first print is inside
+        /// them, and only the print at the daily high is reversed.
+        /// </summary>
+        [Fact]
+        public void ReversesColoursAtTheFeedsDailyHigh()
+        {
+            ChartWindow chart = Host.Start<JTRTape>(Host.Settings<JTRTape>("<HLSession>false</HLSession>"),
+                Quotes.Concat(new[] { "093000.000;DailyHigh;6010;0", "093000.000;DailyLow;5990;0", "093000.100;Last;6000.25;1", "093000.300;Last;6010;1" }).ToArray());
+            Assert.Equal(new[] { "Black|Chartreuse", "Chartreuse|Black" }, Host.Rows().Select(r => r.ForeColor.Name + "|" + r.BackColor.Name));
+            chart.Close();
+        }
+
+        /// <summary>
+        /// A buy as large as the ask's size takes the sweep colour.
+        /// </summary>
+        [Fact]
+        public void ColoursSweeps()
+        {
+            ChartWindow chart = Host.Start<JTRTape>(Host.Settings<JTRTape>("<SweepColors>true</SweepColors><ReverseHighLow>false</ReverseHighLow>"),
+                "093000.000;Bid;6000;10", "093000.000;Ask;6000.25;5", "093000.000;Bid;6000;10", "093000.100;Last;6000.25;5", "093000.300;Last;6000.25;1");
+            Assert.Equal(new[] { "Chartreuse", "Cyan" }, Host.Rows().Select(r => r.ForeColor.Name));
+            chart.Close();
+        }
+
         [Fact]
         public void WindowFollowsTheChartTabAndReopensWhereItWasLeft()
         {
