@@ -2,7 +2,6 @@ namespace Tests
 {
     using System;
     using System.Linq;
-    using System.Windows.Forms;
     using NinjaTrader.Gui.Chart;
     using NinjaTrader.Indicator;
     using Xunit;
