@@ -130,7 +130,7 @@ namespace NinjaTrader.Indicator
         #region On Bar Update
         protected override void OnBarUpdate()
         {
-            if(CurrentBar == 0)
+            if(CurrentBar == 0 && !tBuildUp.Enabled)
             {
                 tMode = (int)CModemode;
                 this.tBuildUp.Tick += new EventHandler(tBuildUp_Tick);
@@ -239,6 +239,8 @@ namespace NinjaTrader.Indicator
                             }
                             catch
                             {
+                                SaveDHigh = High[0];
+                                SaveDLow = Low[0];
                             }
                         }
                         HLFromHistory = true;
@@ -383,14 +385,14 @@ namespace NinjaTrader.Indicator
                 foreColor = dcol_back[SaveLTradeString];
                 if(SaveLTradeString == 0 || SaveLTradeString == 3)
                 {
-                    if(SaveSize >= AskVolume && sweepColors)
+                    if(SaveSize >= sSavedAskVolume && sweepColors)
                     {
                         backColor = dcol[5];
                         foreColor = dcol_back[5];
                         return;
                     }
                 }
-                if((SaveLTradeString == 1 || SaveLTradeString == 4) && SaveSize >= BidVolume && sweepColors)
+                if((SaveLTradeString == 1 || SaveLTradeString == 4) && SaveSize >= sSavedBidVolume && sweepColors)
                 {
                     backColor = dcol[6];
                     foreColor = dcol_back[6];

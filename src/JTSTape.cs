@@ -194,7 +194,7 @@ namespace NinjaTrader.Indicator
         protected override void OnBarUpdate()
         {
         
-            if (CurrentBar == 0)
+            if (CurrentBar == 0 && !focusTimer.Enabled)
             {
                 //setup a timer to read back the position of the Main Summary Tape window
 
@@ -389,29 +389,29 @@ namespace NinjaTrader.Indicator
                     if (buyerAggressor == true)
                     {  // if true indicates the last update move was an incr in bid
                         askQty += e.Volume;  // add the volume to the ask
-                        FormTradeLine(false);
                         delta += e.Volume;
+                        FormTradeLine(false);
                     }
                     else
                     {  // bid was reduced so lifted offers
                         bidQty += e.Volume;	// add volume to bid count
-                        FormTradeLine(false);
                         delta -= e.Volume;
+                        FormTradeLine(false);
                     }
                 }
                 else if (e.Price >= askPrice)
                 {  // trades up on the ask
                     askQty += e.Volume;	// add volume to ask count
                     askTradedQty += e.Volume; // used to moinitor iceberg ask qty
-                    FormTradeLine(false);
                     delta += e.Volume;
+                    FormTradeLine(false);
                 }
                 else if (e.Price <= bidPrice)
                 {  // trades down on the bid
                     bidQty += e.Volume;	// add volume to bid count
                     bidTradedQty += e.Volume;
-                    FormTradeLine(false);
                     delta -= e.Volume;
+                    FormTradeLine(false);
                 }
                 tradeTime = e.Time;
            
@@ -556,7 +556,7 @@ namespace NinjaTrader.Indicator
         private void FormTradeLine(bool isBarComplete)
         {
        
-            trimmedPrice = setFormat(trimmedPrice, leastSignificantDigits, tickDecimals);
+            trimmedPrice = setFormat(askPrice, leastSignificantDigits, tickDecimals);
 
             maxQty = Math.Max(bidQty, askQty);
 
@@ -618,7 +618,6 @@ namespace NinjaTrader.Indicator
 				if (largeQtyFound && largeQtyAlert)
 				{	// largeQtyFound = TRUE indicates this is the first qty that has exceeded the threshold for this bar
 					// NOTE that duplicate alerts will be generated for fragmented volume - this is useful
-					largeQtyFound = false;
 					alertMessage = string.Format(alertLineFormat, setFormat(lastBid, leastSignificantDigits, tickDecimals), setFormat(lastAsk, leastSignificantDigits, tickDecimals), bidQty, askQty);
 					ResetAlert("" + largeQtyAlertId);
 					if (bidQty > askQty)
@@ -630,6 +629,7 @@ namespace NinjaTrader.Indicator
 						Alert("" + largeQtyAlertId, Priority.High, "Large Qty Traded. " + alertMessage, "", 0, currentTrade.BackColor, UpTickColor);
 					}
 				}
+				largeQtyFound = false;
 
 				if (deltaDirection == 1)
 				{
@@ -742,6 +742,7 @@ namespace NinjaTrader.Indicator
                             {	// largeQtyAlert = true (indicates the user wants the alert triggered) - this is the first time this one has exceeded in this bar - flagged by largeQtyFound
                                 alertCount++;
                                 largeQtyAlertId = alertCount;
+                                alertWav = bidQty > askQty ? BidLargeQtyAlertWav : AskLargeQtyAlertWav;
 
                                 alertMessage = string.Format(alertLineFormat, setFormat(bidPrice, leastSignificantDigits, tickDecimals), setFormat(askPrice, leastSignificantDigits, tickDecimals), bidQty, askQty);
                                 Alert("" + alertCount, Priority.High, "Large Qty Traded. " + alertMessage, alertWav, 0,

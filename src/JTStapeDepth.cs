@@ -170,9 +170,9 @@ namespace NinjaTrader.Indicator
         }
         protected override void OnBarUpdate()
         {
-            // Handlers are attached only on the first bar, so each timer gets one handler and
-            // starts once.
-            if (CurrentBar == 0)
+            // Handlers are attached only on the first tick of the first bar, so each timer gets one
+            // handler and starts once.
+            if (CurrentBar == 0 && !visibilityTimer.Enabled)
             {
                 positionTimer.Tick += new EventHandler(positionTimer_Tick);
                 positionTimer.Interval = 10000;
@@ -292,14 +292,14 @@ namespace NinjaTrader.Indicator
                     if (e.Price <= bidPrice)
                     {
                         sellVolume += e.Volume;
-                        UpdateDisplay(false, false);
                         sessionDelta -= e.Volume;
+                        UpdateDisplay(false, false);
                     }
                     else if (e.Price >= askPrice)
                     {
                         buyVolume += e.Volume;
-                        UpdateDisplay(false, false);
                         sessionDelta += e.Volume;
+                        UpdateDisplay(false, false);
                     }
                     this.lastTradeTime = e.Time;
                 }
@@ -364,7 +364,7 @@ namespace NinjaTrader.Indicator
         /// </summary>
         private void UpdateDisplay(bool newLevel, bool quoteUpdate)
         {
-            trimmedPrice = TrimPrice(trimmedPrice, this.leastSignificantDigits, this.priceDecimals);
+            trimmedPrice = TrimPrice(askPrice, this.leastSignificantDigits, this.priceDecimals);
             maxVolume = Math.Max(sellVolume, buyVolume);
             // Column widths only grow. Example: maxVolume 12345 exceeds 9999, so volumeWidth
             // becomes 5 and the loop sets the limit to 9+90+900+9000+90000 = 99999; the formats

@@ -39,7 +39,7 @@ namespace Tests
             // The top row is live; the first trade closes the empty level that the tape starts with.
             Assert.Equal(new[]
             {
-                "09:30:00 5999.75    6    0 6000.00|White|5|Red",
+                "09:30:00 5999.75    6    0 6000.00|White|-1|Red",
                 "09:30:00 6000.25    0    4 6000.50|Red|5|Chartreuse",
                 "09:30:00 6000.00    2    3 6000.25|Chartreuse|1|Chartreuse",
                 "00:00:00  0.00    0    0 9999999.00|Red|0|Red"
@@ -65,7 +65,7 @@ namespace Tests
         public void NonCumulativeDeltaStartsAgainAfterEachLevel()
         {
             ChartWindow chart = Host.Start<JTSTape>(Host.Settings<JTSTape>("<DType>NonCumulative</DType>"), Levels);
-            Assert.Equal(new[] { "0", "4", "1", "0" }, Rows().Select(r => r.Split('|')[2]));
+            Assert.Equal(new[] { "-6", "4", "1", "0" }, Rows().Select(r => r.Split('|')[2]));
             chart.Close();
         }
 
@@ -74,7 +74,7 @@ namespace Tests
         {
             ChartWindow chart = Host.Start<JTSTape>(null, "20261218 235959.000;Bid;6000;10", "20261218 235959.000;Ask;6000.25;10",
                 "20261218 235959.100;Last;6000.25;3", "20261219 000000.100;Last;6000.25;2", "20261219 000000.200;Last;6000.25;1");
-            Assert.Equal("2", Rows()[0].Split('|')[2]);
+            Assert.Equal("3", Rows()[0].Split('|')[2]);
             chart.Close();
         }
 
@@ -95,6 +95,16 @@ namespace Tests
         }
 
         [Fact]
+        public void MarksALargeQuantityInEachLevelWithoutAlerts()
+        {
+            ChartWindow chart = Host.Start<JTSTape>(Host.Settings<JTSTape>("<PlotLargeQty>true</PlotLargeQty><LargeQtyMin>5</LargeQtyMin>"),
+                "093000.000;Bid;6000;10", "093000.000;Ask;6000.25;10", "093000.100;Last;6000.25;6",
+                "093000.200;Ask;6000.5;10", "093000.200;Bid;6000.25;10", "093000.300;Last;6000.25;7");
+            Assert.Equal(new[] { "Diamond 1 6000.25 Cyan", "Diamond 2 6000.25 Red" }, Printed("Alert", "Diamond"));
+            chart.Close();
+        }
+
+        [Fact]
         public void AlertsAndMarksADivergence()
         {
             ChartWindow chart = Host.Start<JTSTape>(Host.Settings<JTSTape>("<DivergenceAlert>true</DivergenceAlert><PlotDivergence>true</PlotDivergence><DivAlertMin>3</DivAlertMin>"), Levels);
@@ -109,7 +119,6 @@ namespace Tests
             ChartWindow chart = Host.Start<JTSTape>(Host.Settings<JTSTape>("<IcebergAlert>true</IcebergAlert><PlotIceberg>true</PlotIceberg>"),
                 "093000.000;Bid;6000;10", "093000.000;Ask;6000.25;4", "093000.100;Last;6000.25;3", "093000.200;Last;6000.25;3",
                 "093000.300;Bid;5999.75;4", "093000.400;Last;5999.75;6");
-            // Six trade at each side where four were shown, and the iceberg timer looks every 500 ms.
             // Six trade at each side where four were shown, and the iceberg timer looks every 500 ms.
             Host.Pump(1000);
             Assert.Equal(new[]
