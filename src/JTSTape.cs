@@ -729,13 +729,11 @@ namespace NinjaTrader.Indicator
                                 {
                                     markerCount++;
                                     DrawDiamond("" + markerCount, true, 0, bidPrice, BidLargeQtyColor);
-                                    alertWav = BidLargeQtyAlertWav;
                                 }
                                 else if (askQty >= largeQtyMin && askQty >= bidQty)
                                 {
                                     markerCount++;
                                     DrawDiamond("" + markerCount, true, 0, askPrice, AskLargeQtyColor);
-                                    alertWav = AskLargeQtyAlertWav;
                                 }
                             }
                             if (largeQtyAlert)
