@@ -60,7 +60,7 @@ namespace NinjaTrader.Indicator
             {
                 // True range takes the largest of the bar's range and the gaps from the prior
                 // close, so a gap from 10 to a bar of 12–13 gives 3, not 1.
-                this.tr.Set(Math.Max(Math.Abs((double) (base.Low[0] - base.Close[1])), Math.Max(range, Math.Abs((double) (base.High[0] - base.Close[1])))));
+                this.tr.Set(Math.Max(Math.Abs(base.Low[0] - base.Close[1]), Math.Max(range, Math.Abs(base.High[0] - base.Close[1]))));
                 // Only the larger of the up and down moves counts, and only if positive; when they
                 // are equal, both are zero.
                 this.dmPlus.Set((((base.High[0] - base.High[1]) > (base.Low[1] - base.Low[0])) && ((base.High[0] - base.High[1]) > 0.0)) ? (base.High[0] - base.High[1]) : 0.0);
@@ -76,18 +76,18 @@ namespace NinjaTrader.Indicator
                 {
                     // After that, each sum keeps (Period-1)/Period of itself plus the new value:
                     // with Period 14 and sum 28, adding 1 gives 28-2+1=27.
-                    this.sumTr.Set((this.sumTr[1] - (this.sumTr[1] / ((double) this.Period))) + this.tr[0]);
-                    this.sumDmPlus.Set((this.sumDmPlus[1] - (this.sumDmPlus[1] / ((double) this.Period))) + this.dmPlus[0]);
-                    this.sumDmMinus.Set((this.sumDmMinus[1] - (this.sumDmMinus[1] / ((double) this.Period))) + this.dmMinus[0]);
+                    this.sumTr.Set((this.sumTr[1] - (this.sumTr[1] / this.Period)) + this.tr[0]);
+                    this.sumDmPlus.Set((this.sumDmPlus[1] - (this.sumDmPlus[1] / this.Period)) + this.dmPlus[0]);
+                    this.sumDmMinus.Set((this.sumDmMinus[1] - (this.sumDmMinus[1] / this.Period)) + this.dmMinus[0]);
                 }
                 // Zero total range (flat prices) yields 0 rather than dividing by zero.
                 double diPlus = 100.0 * ((this.sumTr[0] == 0.0) ? 0.0 : (this.sumDmPlus[0] / this.sumTr[0]));
                 double diMinus = 100.0 * ((this.sumTr[0] == 0.0) ? 0.0 : (this.sumDmMinus[0] / this.sumTr[0]));
-                double diDiff = Math.Abs((double) (diPlus - diMinus));
+                double diDiff = Math.Abs(diPlus - diMinus);
                 double diSum = diPlus + diMinus;
                 // Blends DX into the prior output: Period 14, previous 20, DX 34 gives
                 // (13*20+34)/14=21. If both DIs are zero, the output jumps back to 50.
-                base.Value.Set((diSum == 0.0) ? 50.0 : ((((this.Period - 1) * base.Value[1]) + ((100.0 * diDiff) / diSum)) / ((double) this.Period)));
+                base.Value.Set((diSum == 0.0) ? 50.0 : ((((this.Period - 1) * base.Value[1]) + ((100.0 * diDiff) / diSum)) / this.Period));
             }
         }
 

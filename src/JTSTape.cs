@@ -302,7 +302,7 @@ namespace NinjaTrader.Indicator
             // Process the new tick
             if (e.MarketDataType == MarketDataType.Ask )
             {
-                askDepthQty = (long)(e.Volume * depthMultiplier);	// used for Iceberg monitoring, this is the qty being offered on the ask at an update
+                askDepthQty = e.Volume * depthMultiplier;	// used for Iceberg monitoring, this is the qty being offered on the ask at an update
                 if (askPrice != e.Price)
                 {			// this is a new ask price level
 
@@ -319,7 +319,7 @@ namespace NinjaTrader.Indicator
                         return;
                     }
                     // the ask has moved up so reset monitors
-                    askInitialLimit = (long)(e.Volume * depthMultiplier);
+                    askInitialLimit = e.Volume * depthMultiplier;
                     askIcebergThreshold = Math.Max(e.Volume * depthMultiplier * 1.5, IceberAlertMinQty);
                     askIcebergPending = false;
                     askIcebergTracked = false;	// set the flag to indicate that the iceberg monitor has been deactivated after a price change
@@ -332,7 +332,7 @@ namespace NinjaTrader.Indicator
             else if (e.MarketDataType == MarketDataType.Bid )
             {
 
-                bidDepthQty = (long)(e.Volume * depthMultiplier);	// used for Iceberg monitoring, this is the qty being hit on the bid at an update
+                bidDepthQty = e.Volume * depthMultiplier;	// used for Iceberg monitoring, this is the qty being hit on the bid at an update
                 if (bidPrice != e.Price )
                 {
                     buyerAggressor = true;
@@ -346,7 +346,7 @@ namespace NinjaTrader.Indicator
                         return;
                     }
                     // the bid has moved down so reset monitors
-                    bidInitialLimit = (long)(e.Volume * depthMultiplier);
+                    bidInitialLimit = e.Volume * depthMultiplier;
                     bidIcebergThreshold = Math.Max(e.Volume * depthMultiplier * 1.5, IceberAlertMinQty);
                     bidIcebergTracked = false;	// set the flag to indicate that the iceberg monitor has been deactivated after a price change
                     bidIcebergPending = false;

@@ -193,11 +193,11 @@ namespace NinjaTrader.Indicator
         {
             // The save runs through TriggerCustomEvent rather than directly on the timer thread's
             // call.
-            TriggerCustomEvent(new CustomEvent(SaveWindowPosition), (object)positionTimer.Interval);
+            TriggerCustomEvent(new CustomEvent(SaveWindowPosition), positionTimer.Interval);
         }
         void visibilityTimer_Tick(object sender, EventArgs e)
         {
-            TriggerCustomEvent(CatchUpProcess, 0, (object)visibilityTimer.Interval);
+            TriggerCustomEvent(CatchUpProcess, 0, visibilityTimer.Interval);
         }
         protected override void OnMarketData(MarketDataEventArgs e)
         {
