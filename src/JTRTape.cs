@@ -317,18 +317,13 @@ namespace NinjaTrader.Indicator
         //To deal with differences between Windows 2000, Win XP and Win Vista and Windows 7 fonts
         private Font GetFont()
         {
-            OperatingSystem os = Environment.OSVersion;
-            Version ver = os.Version;
-            Font f2;
-            if(ver.Major < 6)
+            if(Environment.OSVersion.Version.Major < 6)
             {
-                f2 = new Font("Arial Unicode MS", 8, FontStyle.Regular);
-                return f2;
+                return new Font("Arial Unicode MS", 8, FontStyle.Regular);
             }
             else
             {
-                f2 = new Font("Microsoft Sans Serif",8,FontStyle.Regular);
-                return f2;
+                return new Font("Microsoft Sans Serif",8,FontStyle.Regular);
             }
            
         }

@@ -498,17 +498,13 @@ namespace NinjaTrader.Indicator
 		/// <returns></returns>
         private Font GetSafeFont()
         {
-            OperatingSystem osVersion = Environment.OSVersion;
-            Version version = osVersion.Version;
-            if (version.Major < 6)
+            if (Environment.OSVersion.Version.Major < 6)
             {
-                Font xpFont = new Font("Arial Unicode MS", 8, FontStyle.Regular);
-                return xpFont;
+                return new Font("Arial Unicode MS", 8, FontStyle.Regular);
             }
             else
             {
-                Font vistaFont = new Font("Microsoft Sans Serif", 8, FontStyle.Regular);
-                return vistaFont;
+                return new Font("Microsoft Sans Serif", 8, FontStyle.Regular);
             }
         }
         /// <summary>

@@ -312,9 +312,7 @@ namespace NinjaTrader.Indicator
         /// </summary>
         private Font CreateFont()
         {
-            OperatingSystem oper = System.Environment.OSVersion;
-            System.Version myVer = oper.Version;
-            if (myVer.Major < 6)
+            if (System.Environment.OSVersion.Version.Major < 6)
             {
                 return new Font("Arial Unicode MS", 8, FontStyle.Regular);
             }
