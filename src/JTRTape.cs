@@ -24,7 +24,7 @@ namespace NinjaTrader.Indicator
         private int secsCatchUp = 100;
         private int sizeFilter = 60;
         private bool sweepColors = false;
-        private ConsolidationMode CModemode = ConsolidationMode.AllTrades;
+        private ConsolidationMode consolidationMode = ConsolidationMode.AllTrades;
         private Algorithm algorithm = Algorithm.Fuzzy;
         private PrintMode printMode = PrintMode.AllTrades;
         private bool reverseHighLow = true;
@@ -32,7 +32,7 @@ namespace NinjaTrader.Indicator
         private bool SaveHLFlag = true;
         private bool HLFromHistory = false;
         private bool hlSession = true;
-        private bool startRecon = true;
+        private bool chartVisible = true;
         private bool askFlag = true;
         private bool calcHiLoFlag = false;
         private bool seconddigitflag = false;
@@ -48,7 +48,7 @@ namespace NinjaTrader.Indicator
         private int colSpace = 1;
         private Stopwatch eventTime = new Stopwatch();
         private System.Windows.Forms.Timer tBuildUp = new System.Windows.Forms.Timer();
-        private System.Windows.Forms.Timer stopNagging = new System.Windows.Forms.Timer();
+        private System.Windows.Forms.Timer positionTimer = new System.Windows.Forms.Timer();
         private Font textFont;        // Font to use
         private string tapeStr = "";    // Format string for a tape row
         private string priceText = "";  // Integer part of the price
@@ -76,26 +76,26 @@ namespace NinjaTrader.Indicator
         private int SaveLTradeString;
         private double savePrice;  // Last price this script traded at
         private double oldPrice = 99999;
-        private double savedPriceRounded;
+        private double trimmedPrice;
         private double SaveDHigh;
         private double SaveDLow;
         private DateTime SavedTradeTime;
         private int volLength = 4;    // Max integer digits in volume
         private long prevMaxVal = 9999;  // Top of volume variable
         private long prevSaveDHigh = 9999;  // Top of price variable
-        private string s = "";
+        private string conditionText = "";
         private string sep = System.Globalization.NumberFormatInfo.CurrentInfo.NumberDecimalSeparator;
-        private string s2 = "";
+        private string formattedPrice = "";
         private int leastDigitsDisplayed = 2;
         private int chkDigits;
         private int decDigits;
-        private int OPMin_Digits;
+        private int priceWidth;
         private int priceLength = 9;
         private int[] sPosition = new int[]{-1,-1,-1,-1};
         private List<long> tickVol = new List<long>();
         private JTTrade LTrade = new JTTrade();
         private JTCircularList LastPrints;
-        private JTCTMainView f;
+        private JTCTMainView mainView;
         #endregion
         #region Initialize Events
         protected override void Initialize()
@@ -117,14 +117,14 @@ namespace NinjaTrader.Indicator
             textFont = GetFont();
             
             LastPrints = new JTCircularList(numRows);
-            f = new JTCTMainView(numRows,Instrument.FullName,textFont,sPosition,alwaysOnTop);
-            f.Show();
+            mainView = new JTCTMainView(numRows,Instrument.FullName,textFont,sPosition,alwaysOnTop);
+            mainView.Show();
         }
         #endregion
         #region On Termination
         protected override void OnTermination()
         {
-            f.Close();
+            mainView.Close();
         }
         #endregion
         #region On Bar Update
@@ -132,13 +132,13 @@ namespace NinjaTrader.Indicator
         {
             if(CurrentBar == 0 && !tBuildUp.Enabled)
             {
-                tMode = (int)CModemode;
+                tMode = (int)consolidationMode;
                 this.tBuildUp.Tick += new EventHandler(tBuildUp_Tick);
                 this.tBuildUp.Interval = secsCatchUp;
                 this.tBuildUp.Start();
-                this.stopNagging.Tick += new EventHandler(stopNagging_Tick);
-                this.stopNagging.Interval = 10000; //10 seconds
-                this.stopNagging.Start();
+                this.positionTimer.Tick += new EventHandler(positionTimer_Tick);
+                this.positionTimer.Interval = 10000; //10 seconds
+                this.positionTimer.Start();
             }
             if (Bars.FirstBarOfSession)
             {
@@ -151,9 +151,9 @@ namespace NinjaTrader.Indicator
         {
             TriggerCustomEvent(CatchUpProcess,0,tBuildUp.Interval);
         }
-        private void stopNagging_Tick(Object sender,EventArgs e)
+        private void positionTimer_Tick(Object sender,EventArgs e)
         {
-            TriggerCustomEvent(SendWindowPosition,stopNagging.Interval);
+            TriggerCustomEvent(SaveWindowPosition,positionTimer.Interval);
         }
         #endregion
         #region On Market Data
@@ -342,38 +342,38 @@ namespace NinjaTrader.Indicator
             {
                 ProcessTrade();
             }
-            if (startRecon != ChartControl.CanFocus)
+            if (chartVisible != ChartControl.CanFocus)
             {
                 if (!ChartControl.CanFocus)
                 {
-                    startRecon = false;
-                    f.JTHide();
+                    chartVisible = false;
+                    mainView.JTHide();
                     return;
                 }
-                startRecon = true;
-                f.JTAppear();
+                chartVisible = true;
+                mainView.JTAppear();
             }
         }
         #endregion
-        #region SendWindowPosition
-        private void SendWindowPosition(Object state)
+        #region SaveWindowPosition
+        private void SaveWindowPosition(Object state)
         {
             // store the current window position
-            sPosition = f.SendWindowPosition();
+            sPosition = mainView.SendWindowPosition();
         }
         #endregion
         #region Process Print Direction
         private void PrintString()
         {
-            s = "Between";
+            conditionText = "Between";
             if(SaveLTradeString == 4)
-            s = "Below";
+            conditionText = "Below";
             else if(SaveLTradeString == 3) 
-            s = "Above";
+            conditionText = "Above";
             else if(SaveLTradeString == 0) 
-            s = "At Ask";
+            conditionText = "At Ask";
             else if(SaveLTradeString == 1)
-            s = "At Bid";
+            conditionText = "At Bid";
             if(reverseHighLow && SaveHLFlag)
             {
                 backColor = dcol[SaveLTradeString];
@@ -454,7 +454,7 @@ namespace NinjaTrader.Indicator
         {
             base.Dispose();
             tBuildUp.Dispose();
-            stopNagging.Dispose();
+            positionTimer.Dispose();
         }
         #endregion
         #region Calc Dec Digits
@@ -469,14 +469,14 @@ namespace NinjaTrader.Indicator
             return result;
         }
         #endregion
-        #region Round To
-        private double RoundTo(double targ,int digs,int minTick)
+        #region Trim Price
+        private double TrimPrice(double targ,int digs,int minTick)
         {
             if(seconddigitflag)
             {
-                s2 = Bars.Instrument.MasterInstrument.FormatPrice(targ);
-                s2 = s2.Replace("'",sep);
-                targ = Convert.ToDouble(s2);
+                formattedPrice = Bars.Instrument.MasterInstrument.FormatPrice(targ);
+                formattedPrice = formattedPrice.Replace("'",sep);
+                targ = Convert.ToDouble(formattedPrice);
             }
             if(digs == 0) 
             return targ;
@@ -508,7 +508,7 @@ namespace NinjaTrader.Indicator
                 if(oldPrice != savePrice)
                 {
                     
-                    savedPriceRounded = RoundTo(savePrice,chkDigits,leastDigitsDisplayed);
+                    trimmedPrice = TrimPrice(savePrice,chkDigits,leastDigitsDisplayed);
                     oldPrice = savePrice;
                 }
                 
@@ -525,9 +525,9 @@ namespace NinjaTrader.Indicator
                             rep *= 10;
                         }
                     }
-                    if(savedPriceRounded > prevSaveDHigh && chkDigits == 0)
+                    if(trimmedPrice > prevSaveDHigh && chkDigits == 0)
                     {
-                        priceText = Convert.ToString(Math.Floor(savedPriceRounded));
+                        priceText = Convert.ToString(Math.Floor(trimmedPrice));
                         priceLength = priceText.Length;
                         prevSaveDHigh = 0;
                         long rep = 1;
@@ -537,19 +537,19 @@ namespace NinjaTrader.Indicator
                             rep *= 10;
                         }
                     }
-                    PrintLenRefresh(savedPriceRounded);
+                    PrintLenRefresh(trimmedPrice);
                  
                 }
                 if(printMode == PrintMode.AllTrades || (printMode == PrintMode.BuyOnly && (SaveLTradeString == 3 || SaveLTradeString == 0)) || (printMode == PrintMode.SellOnly && (SaveLTradeString == 1 || SaveLTradeString == 4)))
                 {
-                    LTrade.TradeText = String.Format(tapeStr,SavedTradeTime,savedPriceRounded,SaveSize,s,sSavedBidVolume,sSavedAskVolume).Replace(' ','\u2007');
+                    LTrade.TradeText = String.Format(tapeStr,SavedTradeTime,trimmedPrice,SaveSize,conditionText,sSavedBidVolume,sSavedAskVolume).Replace(' ','\u2007');
                     if(seconddigitflag)//show fractional prices with an apostrophe
                     LTrade.TradeText = LTrade.TradeText.Replace(sep,"'");
                     LTrade.ForColor = foreColor;
                     LTrade.BackColor = backColor;
                     LastPrints.Add(LTrade);   //add to Circular list
                     if(print) // update display
-                    f.DisplayTrades(LastPrints);
+                    mainView.DisplayTrades(LastPrints);
                 
                 }
         }
@@ -558,28 +558,28 @@ namespace NinjaTrader.Indicator
         private void PrintLenRefresh(double val)
         {
             decDigits = leastDigitsDisplayed;
-            OPMin_Digits = 0;
+            priceWidth = 0;
             priceText = Convert.ToString(Math.Floor(val));
             priceLength = priceText.Length;
             tapeStr = "";
             if(decDigits >= chkDigits && chkDigits != 0)
             {
                 decDigits = 0;
-                OPMin_Digits = chkDigits;
+                priceWidth = chkDigits;
             }
             else if(chkDigits != 0)
             {
-                OPMin_Digits = chkDigits + 1;
+                priceWidth = chkDigits + 1;
             }
             else
             {
-                OPMin_Digits = priceLength + 1;
+                priceWidth = priceLength + 1;
             }
 
             for(int i = 1; i < 7; i++)
             {
                 if(i == colPosition) tapeStr += "{0:HH:mm:ss}" + strFmtStr;
-                if(i == pricePosition) tapeStr += "{1," + Convert.ToString(OPMin_Digits) + ":F" + decDigits + "}" + strFmtStr;
+                if(i == pricePosition) tapeStr += "{1," + Convert.ToString(priceWidth) + ":F" + decDigits + "}" + strFmtStr;
                 if(i == volPosition) tapeStr += "{2," + volLength + "}" + strFmtStr;
                 if(i == condPosition) tapeStr += "{3,7}" + strFmtStr;
                 if(i == bidPosition) tapeStr += "({4," + volLength + "})" + strFmtStr;
@@ -602,8 +602,8 @@ namespace NinjaTrader.Indicator
         [Description("Sets the operation mode for the display. See the manual for more details.")]
         public ConsolidationMode CMode
         {
-            get { return CModemode; }
-            set { CModemode = value; }
+            get { return consolidationMode; }
+            set { consolidationMode = value; }
         }
         [GridCategory("\t\t\tSettings")]
         [Description("Show all prints, buys only or sells only")]
