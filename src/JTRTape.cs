@@ -38,7 +38,7 @@ namespace NinjaTrader.Indicator
         private bool seconddigitflag = false;
         private bool askSweepFlag = false;
         private bool bidSweepFlag = false;
-        private int tMode;
+        private ConsolidationMode tMode;
         private int colPosition = 1;
         private int pricePosition = 2;
         private int volPosition = 3;
@@ -72,8 +72,8 @@ namespace NinjaTrader.Indicator
         private long sSavedBidVolume;
         private long SaveSize;
         private long tradeVol;
-        private int priceString = 2;
-        private int SaveLTradeString;
+        private PrintType printType = PrintType.Between;
+        private PrintType SavePrintType;
         private double savePrice;  // Last price this script traded at
         private double oldPrice = 99999;
         private double trimmedPrice;
@@ -132,7 +132,7 @@ namespace NinjaTrader.Indicator
         {
             if(CurrentBar == 0 && !tBuildUp.Enabled)
             {
-                tMode = (int)consolidationMode;
+                tMode = consolidationMode;
                 this.tBuildUp.Tick += new EventHandler(tBuildUp_Tick);
                 this.tBuildUp.Interval = secsCatchUp;
                 this.tBuildUp.Start();
@@ -259,49 +259,49 @@ namespace NinjaTrader.Indicator
                         hlFlag = true;
                     }
                     
-                    #region processing priceString
+                    #region processing printType
                     
                     if(marketDataUpdate.Price == savedAsk && savedBid == savedAsk)
                     {
                         if(askFlag)
-                            priceString = 0;
+                            printType = PrintType.AtAsk;
                         else
-                            priceString = 1;
+                            printType = PrintType.AtBid;
                     }
                     else if(marketDataUpdate.Price > savedAsk)
-                        priceString = 3;
+                        printType = PrintType.AboveAsk;
                     else if(marketDataUpdate.Price == savedAsk)
-                        priceString = 0;
+                        printType = PrintType.AtAsk;
                     else if(marketDataUpdate.Price < savedBid)
-                        priceString = 4;
+                        printType = PrintType.BelowBid;
                     else if(marketDataUpdate.Price == savedBid)
-                        priceString = 1;
+                        printType = PrintType.AtBid;
                     else
-                        priceString =    2;
+                        printType = PrintType.Between;
                     #endregion
-                    if(tMode == 4)    //Full Tape
+                    if(tMode == ConsolidationMode.AllTrades)    //Full Tape
                     {
                         savePrice = marketDataUpdate.Price;
                         SavedTradeTime = marketDataUpdate.Time;
-                        SaveLTradeString = priceString;
+                        SavePrintType = printType;
                         SaveHLFlag = hlFlag;
                         SaveSize = marketDataUpdate.Volume;
                         PrintString();
                         PrintTrade(true);
                         return;
                     }
-                    if(priceString != SaveLTradeString || marketDataUpdate.Price != savePrice || eventTime.ElapsedMilliseconds > sensitivity || ((SaveLTradeString == 3 || SaveLTradeString == 0) && askSweepFlag) || ((SaveLTradeString == 1 || SaveLTradeString == 4) && bidSweepFlag))
+                    if(printType != SavePrintType || marketDataUpdate.Price != savePrice || eventTime.ElapsedMilliseconds > sensitivity || ((SavePrintType == PrintType.AboveAsk || SavePrintType == PrintType.AtAsk) && askSweepFlag) || ((SavePrintType == PrintType.AtBid || SavePrintType == PrintType.BelowBid) && bidSweepFlag))
                     {
                         ProcessTrade();
                     }
-                    if(tMode == 3 && tradeVol < sizeFilter)
+                    if(tMode == ConsolidationMode.AllSmallTrades && tradeVol < sizeFilter)
                     {
                         tickVol.Add(marketDataUpdate.Volume);
                         tradeVol += marketDataUpdate.Volume;
                     }
                     savePrice = marketDataUpdate.Price;
                     SavedTradeTime = marketDataUpdate.Time;
-                    SaveLTradeString = priceString;
+                    SavePrintType = printType;
                     SaveHLFlag = hlFlag;
                     SaveSize += marketDataUpdate.Volume;
                     eventTime.Reset();
@@ -366,53 +366,53 @@ namespace NinjaTrader.Indicator
         private void PrintString()
         {
             conditionText = "Between";
-            if(SaveLTradeString == 4)
+            if(SavePrintType == PrintType.BelowBid)
             conditionText = "Below";
-            else if(SaveLTradeString == 3) 
+            else if(SavePrintType == PrintType.AboveAsk) 
             conditionText = "Above";
-            else if(SaveLTradeString == 0) 
+            else if(SavePrintType == PrintType.AtAsk) 
             conditionText = "At Ask";
-            else if(SaveLTradeString == 1)
+            else if(SavePrintType == PrintType.AtBid)
             conditionText = "At Bid";
             if(reverseHighLow && SaveHLFlag)
             {
-                backColor = dcol[SaveLTradeString];
-                foreColor = dcol_back[SaveLTradeString];
-                if(SaveLTradeString == 0 || SaveLTradeString == 3)
+                backColor = dcol[(int)SavePrintType];
+                foreColor = dcol_back[(int)SavePrintType];
+                if(SavePrintType == PrintType.AtAsk || SavePrintType == PrintType.AboveAsk)
                 {
                     if(SaveSize >= sSavedAskVolume && sweepColors)
                     {
-                        backColor = dcol[5];
-                        foreColor = dcol_back[5];
+                        backColor = dcol[(int)PrintType.SweepAsk];
+                        foreColor = dcol_back[(int)PrintType.SweepAsk];
                         return;
                     }
                 }
-                if((SaveLTradeString == 1 || SaveLTradeString == 4) && SaveSize >= sSavedBidVolume && sweepColors)
+                if((SavePrintType == PrintType.AtBid || SavePrintType == PrintType.BelowBid) && SaveSize >= sSavedBidVolume && sweepColors)
                 {
-                    backColor = dcol[6];
-                    foreColor = dcol_back[6];
+                    backColor = dcol[(int)PrintType.SweepBid];
+                    foreColor = dcol_back[(int)PrintType.SweepBid];
                     return;
                 }
             }
             else
             {
-                foreColor = dcol[SaveLTradeString];
-                backColor = dcol_back[SaveLTradeString];
-                if(SaveLTradeString == 0 || SaveLTradeString == 3)
+                foreColor = dcol[(int)SavePrintType];
+                backColor = dcol_back[(int)SavePrintType];
+                if(SavePrintType == PrintType.AtAsk || SavePrintType == PrintType.AboveAsk)
                 {
                     if(SaveSize >= sSavedAskVolume && sweepColors)
                     {
-                        foreColor = dcol[5];
-                        backColor = dcol_back[5];
+                        foreColor = dcol[(int)PrintType.SweepAsk];
+                        backColor = dcol_back[(int)PrintType.SweepAsk];
                         return;
                     }
                 }
-                if(SaveLTradeString == 1 || SaveLTradeString == 4)
+                if(SavePrintType == PrintType.AtBid || SavePrintType == PrintType.BelowBid)
                 {
                     if(SaveSize >= sSavedBidVolume && sweepColors)
                     {
-                        foreColor = dcol[6];
-                        backColor = dcol_back[6];
+                        foreColor = dcol[(int)PrintType.SweepBid];
+                        backColor = dcol_back[(int)PrintType.SweepBid];
                     }
                 }
             }
@@ -422,12 +422,12 @@ namespace NinjaTrader.Indicator
         #region Print the trade
         private void ProcessTrade()
         {
-            if(SaveSize >= sizeFilter  && tMode == 1)
+            if(SaveSize >= sizeFilter  && tMode == ConsolidationMode.ConsolidateLargeTrades)
             {
                 PrintString();
                 PrintTrade(true);
             }
-            else if(SaveSize < sizeFilter && SaveSize > 0 && tMode == 3)
+            else if(SaveSize < sizeFilter && SaveSize > 0 && tMode == ConsolidationMode.AllSmallTrades)
             {
                 PrintString();
                 for(int i = 0; i < tickVol.Count; i++)
@@ -439,7 +439,7 @@ namespace NinjaTrader.Indicator
                     PrintTrade(true);
                 }
             }
-            else if(SaveSize < sizeFilter && SaveSize > 0 && tMode == 2)
+            else if(SaveSize < sizeFilter && SaveSize > 0 && tMode == ConsolidationMode.ConsolidateSmallTrades)
             {
                 PrintString();
                 PrintTrade(true);
@@ -540,7 +540,7 @@ namespace NinjaTrader.Indicator
                     PrintLenRefresh(trimmedPrice);
                  
                 }
-                if(printMode == PrintMode.AllTrades || (printMode == PrintMode.BuyOnly && (SaveLTradeString == 3 || SaveLTradeString == 0)) || (printMode == PrintMode.SellOnly && (SaveLTradeString == 1 || SaveLTradeString == 4)))
+                if(printMode == PrintMode.AllTrades || (printMode == PrintMode.BuyOnly && (SavePrintType == PrintType.AboveAsk || SavePrintType == PrintType.AtAsk)) || (printMode == PrintMode.SellOnly && (SavePrintType == PrintType.AtBid || SavePrintType == PrintType.BelowBid)))
                 {
                     LTrade.TradeText = String.Format(tapeStr,SavedTradeTime,trimmedPrice,SaveSize,conditionText,sSavedBidVolume,sSavedAskVolume).Replace(' ','\u2007');
                     if(seconddigitflag)//show fractional prices with an apostrophe
