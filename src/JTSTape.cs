@@ -232,7 +232,7 @@ namespace NinjaTrader.Indicator
         /// <param name="e"> </param>
         private void positionTimer_Tick(object sender, EventArgs e)
         {
-            TriggerCustomEvent(new CustomEvent(UpdateUIThread), positionTimer.Interval);
+            TriggerCustomEvent(new CustomEvent(SaveWindowPosition), positionTimer.Interval);
         }
         /// <summary>
         /// This routine pauses processing when the focus is on another chart (multiple charts use up a lot of processing power regardless of whether the indicator has a focus or not)
@@ -293,7 +293,7 @@ namespace NinjaTrader.Indicator
                 }
                 else
                 {
-                     tickDecimals = Ceiling(TickSize);
+                     tickDecimals = CountDecimals(TickSize);
                 }
                 setSummaryTapeFormats(e.Price);
 
@@ -447,7 +447,7 @@ namespace NinjaTrader.Indicator
                     if (IcebergAlert == true)
                     {
                         alertCount++;
-                        alertMessage = string.Format(priceFormat, setFormat(askPrice, leastSignificantDigits, tickDecimals)) + "Initial Limit " + Convert.ToString(askInitialLimit) + ", Traded " + Convert.ToString(askTradedQty) + ", Curr Lmt " + Convert.ToString(askDepthQty);
+                        alertMessage = string.Format(priceFormat, TrimPrice(askPrice, leastSignificantDigits, tickDecimals)) + "Initial Limit " + Convert.ToString(askInitialLimit) + ", Traded " + Convert.ToString(askTradedQty) + ", Curr Lmt " + Convert.ToString(askDepthQty);
                         Alert(Convert.ToString(alertCount), Priority.High, "Iceberg on Ask at " + alertMessage, AskIcebergAlertWav, 1,
 					   currentTrade.BackColor, DownTickColor);
                     }
@@ -479,7 +479,7 @@ namespace NinjaTrader.Indicator
                     if (IcebergAlert == true)
                     {
                         alertCount++;
-                        alertMessage = string.Format(priceFormat, setFormat(bidPrice, leastSignificantDigits, tickDecimals)) + " Initial Limit " + Convert.ToString(bidInitialLimit) + ", Traded " + Convert.ToString(bidTradedQty) + ", Curr Lmt " + Convert.ToString(bidDepthQty);
+                        alertMessage = string.Format(priceFormat, TrimPrice(bidPrice, leastSignificantDigits, tickDecimals)) + " Initial Limit " + Convert.ToString(bidInitialLimit) + ", Traded " + Convert.ToString(bidTradedQty) + ", Curr Lmt " + Convert.ToString(bidDepthQty);
                         Alert(Convert.ToString(alertCount), Priority.High, "Iceberg on Bid at " + alertMessage, BidIcebergAlertWav, 1,
 					       currentTrade.BackColor, UpTickColor);
                     }
@@ -540,7 +540,7 @@ namespace NinjaTrader.Indicator
         /// Reads back the current position of the summary tape window
         /// Called by the position timer
         /// </summary>
-        private void UpdateUIThread(Object sender)
+        private void SaveWindowPosition(Object sender)
         {
             displayPosition = mainView.SendWindowPosition();
         }
@@ -552,7 +552,7 @@ namespace NinjaTrader.Indicator
         private void FormTradeLine(bool isBarComplete)
         {
        
-            trimmedPrice = setFormat(askPrice, leastSignificantDigits, tickDecimals);
+            trimmedPrice = TrimPrice(askPrice, leastSignificantDigits, tickDecimals);
 
             maxQty = Math.Max(bidQty, askQty);
 
@@ -614,7 +614,7 @@ namespace NinjaTrader.Indicator
 				if (largeQtyFound && largeQtyAlert)
 				{	// largeQtyFound = TRUE indicates this is the first qty that has exceeded the threshold for this bar
 					// NOTE that duplicate alerts will be generated for fragmented volume - this is useful
-					alertMessage = string.Format(alertLineFormat, setFormat(lastBid, leastSignificantDigits, tickDecimals), setFormat(lastAsk, leastSignificantDigits, tickDecimals), bidQty, askQty);
+					alertMessage = string.Format(alertLineFormat, TrimPrice(lastBid, leastSignificantDigits, tickDecimals), TrimPrice(lastAsk, leastSignificantDigits, tickDecimals), bidQty, askQty);
 					ResetAlert("" + largeQtyAlertId);
 					if (bidQty > askQty)
 					{	// the last trade was a lifted bid
@@ -637,11 +637,11 @@ namespace NinjaTrader.Indicator
 				}
 				prevDelta = delta;
 
-				currentTrade.TickText = string.Format(tradeLineFormat, tradeTime, setFormat(lastBid, leastSignificantDigits, tickDecimals), setFormat(lastAsk, leastSignificantDigits, tickDecimals), bidQty, askQty).Replace(' ', '\x2007');
+				currentTrade.TickText = string.Format(tradeLineFormat, tradeTime, TrimPrice(lastBid, leastSignificantDigits, tickDecimals), TrimPrice(lastAsk, leastSignificantDigits, tickDecimals), bidQty, askQty).Replace(' ', '\u2007');
 
                 if (fractionalTicks)
                 {
-                    currentTrade.TickText = currentTrade.TickText.Replace(decimalSeparator, "\x0027");
+                    currentTrade.TickText = currentTrade.TickText.Replace(decimalSeparator, "'");
                 }
 
 
@@ -672,7 +672,7 @@ namespace NinjaTrader.Indicator
                                     alertWav = BearDivAlertWav;
                                 }
                                 alertCount++;
-								alertMessage = string.Format(alertLineFormat, setFormat(lastBid, leastSignificantDigits, tickDecimals), setFormat(lastAsk, leastSignificantDigits, tickDecimals), bidQty, askQty);
+								alertMessage = string.Format(alertLineFormat, TrimPrice(lastBid, leastSignificantDigits, tickDecimals), TrimPrice(lastAsk, leastSignificantDigits, tickDecimals), bidQty, askQty);
                                 Alert(Convert.ToString(alertCount), Priority.High, "Delta, Tick Divergence. " + alertMessage, alertWav, 1,
 									currentTrade.BackColor, currentTrade.TickForeColor);
 							}
@@ -701,10 +701,10 @@ namespace NinjaTrader.Indicator
 			else
 			{	// alerts are done for the current bar as well
                 currentTrade.TickForeColor = currentColor;
-                currentTrade.TickText = string.Format(tradeLineFormat, tradeTime, setFormat(bidPrice, leastSignificantDigits, tickDecimals), setFormat(askPrice, leastSignificantDigits, tickDecimals), bidQty, askQty).Replace(' ', '\x2007');
+                currentTrade.TickText = string.Format(tradeLineFormat, tradeTime, TrimPrice(bidPrice, leastSignificantDigits, tickDecimals), TrimPrice(askPrice, leastSignificantDigits, tickDecimals), bidQty, askQty).Replace(' ', '\u2007');
                 if (fractionalTicks)
                 {
-                    currentTrade.TickText = currentTrade.TickText.Replace(decimalSeparator, "\x0027");
+                    currentTrade.TickText = currentTrade.TickText.Replace(decimalSeparator, "'");
                 }
                 tradeList.Append(currentTrade);
 
@@ -738,7 +738,7 @@ namespace NinjaTrader.Indicator
                                 largeQtyAlertId = alertCount;
                                 alertWav = bidQty > askQty ? BidLargeQtyAlertWav : AskLargeQtyAlertWav;
 
-                                alertMessage = string.Format(alertLineFormat, setFormat(bidPrice, leastSignificantDigits, tickDecimals), setFormat(askPrice, leastSignificantDigits, tickDecimals), bidQty, askQty);
+                                alertMessage = string.Format(alertLineFormat, TrimPrice(bidPrice, leastSignificantDigits, tickDecimals), TrimPrice(askPrice, leastSignificantDigits, tickDecimals), bidQty, askQty);
                                 Alert("" + alertCount, Priority.High, "Large Qty Traded. " + alertMessage, alertWav, 0,
                                     currentTrade.BackColor, CurrentColor);
                             }
@@ -757,7 +757,7 @@ namespace NinjaTrader.Indicator
 			this.positionTimer.Dispose();
 			this.icebergTimer.Dispose();
 		}
-        private int Ceiling(double price)
+        private int CountDecimals(double price)
         {
             int dec = 0;
             while ((price % 1) > 0)
@@ -768,7 +768,7 @@ namespace NinjaTrader.Indicator
             return dec;
         }
 
-        private double setFormat(double price, int digits, int decimals)
+        private double TrimPrice(double price, int digits, int decimals)
         {
             if (fractionalTicks)
             {
