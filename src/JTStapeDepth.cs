@@ -373,11 +373,11 @@ namespace NinjaTrader.Indicator
                 {
                     volumeWidth = maxVolume.ToString().Length;
                     volumeWidthLimit = 0;
-                    long num = 1;
+                    long multiplier = 1;
                     for (int i = 0; i < volumeWidth; i++)
                     {
-                        volumeWidthLimit += 9 * num;
-                        num *= 10;
+                        volumeWidthLimit += 9 * multiplier;
+                        multiplier *= 10;
                     }
                 }
                 // The price width is checked only when full prices are shown; trimmed prices have
@@ -387,22 +387,22 @@ namespace NinjaTrader.Indicator
                     integerPart = Convert.ToString(Math.Floor(trimmedPrice));
                     priceDigits = integerPart.Length;
                     priceWidthLimit = 0;
-                    long num = 1;
+                    long multiplier = 1;
                     for (int i = 0; i < priceDigits; i++)
                     {
-                        priceWidthLimit += 9 * num;
-                        num *= 10;
+                        priceWidthLimit += 9 * multiplier;
+                        multiplier *= 10;
                     }
                 }
                 if (sessionDelta > deltaWidthLimit)
                 {
                     deltaWidth = sessionDelta.ToString().Length;
                     deltaWidthLimit = 0;
-                    long num = 1;
+                    long multiplier = 1;
                     for (int i = 0; i < deltaWidth; i++)
                     {
-                        deltaWidthLimit += 9 * num;
-                        num *= 10;
+                        deltaWidthLimit += 9 * multiplier;
+                        multiplier *= 10;
                     }
                 }            
                 BuildFormats(trimmedPrice);
@@ -485,13 +485,13 @@ namespace NinjaTrader.Indicator
         /// </summary>
         private int CountDecimals(double value)
         {
-            int num = 0;
+            int count = 0;
             while (value % 1 > 0)
             {
                 value *= 10;
-                num++;
+                count++;
             }
-            return num;
+            return count;
         }
         /// <summary>
         /// Keeps only the last digits of a price when digits is nonzero. Example, digits 2 and
@@ -514,8 +514,8 @@ namespace NinjaTrader.Indicator
             {
                 return price;
             }
-            int num = digits - decimals;
-            if (num == 0)
+            int shift = digits - decimals;
+            if (shift == 0)
             {
                 price -= Math.Floor(price);
                 if (decimals >= 0)
@@ -523,9 +523,9 @@ namespace NinjaTrader.Indicator
                     price *= Math.Pow(10, digits);
                 }
             }
-            else if (num < 0)
+            else if (shift < 0)
             {
-                price *= Math.Pow(10, num * -1);
+                price *= Math.Pow(10, shift * -1);
                 price -= Math.Floor(price);
                 if (decimals >= 0)
                 {
@@ -534,8 +534,8 @@ namespace NinjaTrader.Indicator
             }
             else
             {
-                price /= Math.Pow(10, num);
-                price = (price - Math.Floor(price)) * Math.Pow(10, num);
+                price /= Math.Pow(10, shift);
+                price = (price - Math.Floor(price)) * Math.Pow(10, shift);
                 if (decimals >= digits)
                 {
                     price *= Math.Pow(10, digits);
